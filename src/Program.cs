@@ -1,0 +1,36 @@
+using System;
+
+
+
+using System.Windows.Forms;
+
+
+
+namespace dxtest
+
+{
+    static class Program
+
+    {
+
+        /// <summary>
+
+        /// The main entry point for the application.
+
+        /// </summary>
+
+        [MTAThread]
+
+        static void Main()
+
+        {               
+
+            Form1 form = new Form1();
+
+            Application.Run(form);
+
+        }
+
+    }
+
+}
