@@ -27,7 +27,9 @@ namespace dxtest
 
             Form1 form = new Form1();
 
-            Application.Run(form);
+            if (!form.IsDisposed)
+
+                Application.Run(form);
 
         }
 

@@ -1,0 +1,274 @@
+// plain stand-in for Windows Mobile's Direct3D Mobile (Microsoft.WindowsMobile.DirectX.Direct3D):
+// a device that draws with System.Drawing into the window it is given
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Microsoft.WindowsMobile.DirectX.Direct3D
+{
+    public enum DeviceType { Default }
+
+    [Flags]
+    public enum CreateFlags { None, MultiThreaded }
+
+    public enum Format { }
+
+    public enum SwapEffect { Discard }
+
+    public enum DepthFormat { D24S8 }
+
+    public enum Pool { SystemMemory }
+
+    public enum Cull { None, CounterClockwise }
+
+    public enum LightType { Directional }
+
+    [Flags]
+    public enum ClearFlags { Target = 1, ZBuffer = 2 }
+
+    [Flags]
+    public enum DrawTextFormat { WordBreak = 0x10 }
+
+    [Flags]
+    public enum VertexFormats { Position = 2, Diffuse = 0x40 }
+
+    public enum ResultCode { DeviceLost = 1, DeviceNotReset }
+
+    /// <summary>
+    /// Thrown by Present and Reset while the device is lost.
+    /// </summary>
+    public class DeviceLostException : DirectXException
+    {
+    }
+
+    public class PresentParameters
+    {
+        public Format BackBufferFormat;
+        public int BackBufferWidth, BackBufferHeight;
+        public bool Windowed, EnableAutoDepthStencil;
+        public SwapEffect SwapEffect;
+        public DepthFormat AutoDepthStencilFormat;
+    }
+
+    public class DisplayMode
+    {
+        public Format Format;
+        public int Width, Height;
+    }
+
+    /// <summary>
+    /// The display adapters: here only the screen's.
+    /// </summary>
+    public static class Manager
+    {
+        public static readonly AdapterListCollection Adapters = new AdapterListCollection();
+    }
+
+    public class AdapterListCollection
+    {
+        public AdapterInformation Default { get { return new AdapterInformation(); } }
+    }
+
+    public class AdapterInformation
+    {
+        public DisplayMode CurrentDisplayMode
+        {
+            get { return new DisplayMode { Width = Screen.PrimaryScreen.Bounds.Width, Height = Screen.PrimaryScreen.Bounds.Height }; }
+        }
+    }
+
+    public class RenderStateManager
+    {
+        public Cull CullMode;
+        public bool Lighting, AlphaBlendEnable, ZBufferEnable, SpecularEnable;
+        public Color Ambient;
+    }
+
+    public class Transforms
+    {
+        public Matrix World = Matrix.Identity, View = Matrix.Identity, Projection = Matrix.Identity;
+    }
+
+    public class Light
+    {
+        public Color Diffuse, Specular;
+        public LightType Type;
+        public Vector3 Direction;
+        public bool Enabled;
+
+        public void Update()
+        {
+        }
+    }
+
+    public struct Material
+    {
+        public Color Diffuse, Specular;
+        public float SpecularSharpness;
+    }
+
+    /// <summary>
+    /// Renders into the client area of a control through a back buffer. It is lost while that area
+    /// is empty or the control hidden, and stays lost until it is reset.
+    /// </summary>
+    public class Device : IDisposable
+    {
+        readonly Control control;
+        Bitmap buffer;
+        internal Graphics Graphics;
+        bool lost;
+
+        public readonly RenderStateManager RenderState = new RenderStateManager();
+        public readonly Transforms Transform = new Transforms();
+        public readonly Light[] Lights = Enumerable.Range(0, 8).Select(i => new Light()).ToArray();
+        public Material Material;
+
+        public event EventHandler DeviceLost, DeviceReset;
+
+        public Device(int adapter, DeviceType deviceType, IntPtr renderWindowHandle, CreateFlags behaviorFlags, PresentParameters presentationParameters)
+            : this(adapter, deviceType, Control.FromHandle(renderWindowHandle), behaviorFlags, presentationParameters)
+        {
+        }
+
+        public Device(int adapter, DeviceType deviceType, Control renderWindow, CreateFlags behaviorFlags, PresentParameters presentationParameters)
+        {
+            control = renderWindow;
+            NewBuffer();
+        }
+
+        bool Gone
+        {
+            get { return control.ClientSize.Width == 0 || control.ClientSize.Height == 0 || !control.Visible; }
+        }
+
+        void NewBuffer()
+        {
+            Dispose();
+            buffer = new Bitmap(control.ClientSize.Width, control.ClientSize.Height);
+            Graphics = Graphics.FromImage(buffer);
+        }
+
+        public void Clear(ClearFlags flags, Color color, float zdepth, int stencil)
+        {
+            if ((flags & ClearFlags.Target) != 0)
+                Graphics.Clear(color);
+        }
+
+        public void BeginScene()
+        {
+        }
+
+        public void EndScene()
+        {
+        }
+
+        public void Present()
+        {
+            if (!lost && Gone)
+            {
+                lost = true;
+                DeviceLost?.Invoke(this, EventArgs.Empty);
+            }
+            if (lost)
+                throw new DeviceLostException();
+            using (Graphics window = control.CreateGraphics())
+                window.DrawImageUnscaled(buffer, 0, 0);
+        }
+
+        public bool CheckCooperativeLevel(out int result)
+        {
+            result = !lost ? 0 : Gone ? (int)ResultCode.DeviceLost : (int)ResultCode.DeviceNotReset;
+            return result == 0;
+        }
+
+        public void Reset(PresentParameters presentationParameters)
+        {
+            if (Gone)
+                throw new DeviceLostException();
+            NewBuffer();
+            lost = false;
+            DeviceReset?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Dispose()
+        {
+            Graphics?.Dispose();
+            buffer?.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Draws text in a System.Drawing font on a device's back buffer.
+    /// </summary>
+    public class Font
+    {
+        readonly Device device;
+        readonly System.Drawing.Font font;
+
+        public Font(Device device, System.Drawing.Font font)
+        {
+            this.device = device;
+            this.font = font;
+        }
+
+        public void DrawText(Sprite sprite, string text, int x, int y, Color color)
+        {
+            using (Brush brush = new SolidBrush(color))
+                device.Graphics.DrawString(text, font, brush, x, y);
+        }
+
+        public void DrawText(Sprite sprite, string text, Rectangle rect, DrawTextFormat format, Color color)
+        {
+            using (Brush brush = new SolidBrush(color))
+            using (StringFormat layout = new StringFormat((format & DrawTextFormat.WordBreak) != 0 ? 0 : StringFormatFlags.NoWrap))
+                device.Graphics.DrawString(text, font, brush, rect, layout);
+        }
+    }
+
+    public class Sprite
+    {
+    }
+
+    public class Mesh
+    {
+    }
+
+    public static class CustomVertex
+    {
+        public struct PositionColored
+        {
+            public const VertexFormats Format = VertexFormats.Position | VertexFormats.Diffuse;
+            public Vector3 Position;
+            public int Color;
+
+            public PositionColored(Vector3 position, int color)
+            {
+                Position = position;
+                Color = color;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Keeps an array of vertices that Lock hands out to be filled.
+    /// </summary>
+    public class VertexBuffer
+    {
+        internal readonly Array Data;
+
+        public VertexBuffer(Type typeVertexType, int numVerts, Device device, int usage, VertexFormats vertexFormat, Pool pool)
+        {
+            Data = Array.CreateInstance(typeVertexType, numVerts);
+        }
+
+        public Array Lock(int offsetToLock, int flags)
+        {
+            return Data;
+        }
+
+        public void Unlock()
+        {
+        }
+    }
+}
