@@ -204,6 +204,22 @@ namespace dxtest
 
 
 
+            SetupMatrices();
+
+
+
+            foreach (VertexBuffer vb in _vbList)
+
+            {
+
+                dx_device.SetStreamSource(0, vb, 0);
+
+                dx_device.DrawPrimitives(PrimitiveType.TriangleList, 0, 1);
+
+            }
+
+
+
             _fpsD3D.DrawText((Sprite)null,
 
                _frameratemsg,

@@ -2,7 +2,9 @@
 // a device that draws with System.Drawing into the window it is given
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Microsoft.WindowsMobile.DirectX.Direct3D
@@ -32,6 +34,8 @@ namespace Microsoft.WindowsMobile.DirectX.Direct3D
 
     [Flags]
     public enum VertexFormats { Position = 2, Diffuse = 0x40 }
+
+    public enum PrimitiveType { TriangleList = 4 }
 
     public enum ResultCode { DeviceLost = 1, DeviceNotReset }
 
@@ -118,6 +122,7 @@ namespace Microsoft.WindowsMobile.DirectX.Direct3D
         Bitmap buffer;
         internal Graphics Graphics;
         bool lost;
+        VertexBuffer stream;
 
         public readonly RenderStateManager RenderState = new RenderStateManager();
         public readonly Transforms Transform = new Transforms();
@@ -161,6 +166,69 @@ namespace Microsoft.WindowsMobile.DirectX.Direct3D
 
         public void EndScene()
         {
+        }
+
+        public void SetStreamSource(int streamNumber, VertexBuffer streamData, int offsetInBytes)
+        {
+            stream = streamData;
+        }
+
+        /// <summary>
+        /// Fills each triangle of the stream, blending its vertices' colours across it;
+        /// no z-buffer, culling, lighting or clipping.
+        /// </summary>
+        public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount)
+        {
+            CustomVertex.PositionColored[] vertices = (CustomVertex.PositionColored[])stream.Data;
+            PointF[] points = Project(Array.ConvertAll(vertices, v => v.Position));
+            for (int first = startVertex; first < startVertex + 3 * primitiveCount; first += 3)
+            {
+                PointF a = points[first], b = points[first + 1], c = points[first + 2];
+                Color ca = Color.FromArgb(vertices[first].Color), cb = Color.FromArgb(vertices[first + 1].Color), cc = Color.FromArgb(vertices[first + 2].Color);
+                float[] xs = { a.X, b.X, c.X }, ys = { a.Y, b.Y, c.Y };
+                Rectangle all = new Rectangle(Point.Empty, buffer.Size);
+                Rectangle box = Rectangle.Intersect(all, Rectangle.FromLTRB((int)xs.Min(), (int)ys.Min(), (int)xs.Max() + 1, (int)ys.Max() + 1));
+                float area = Edge(a, b, c);
+                int[] row = new int[box.Width];
+                BitmapData data = buffer.LockBits(all, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+                for (int y = box.Top; y < box.Bottom; y++)
+                {
+                    IntPtr start = data.Scan0 + y * data.Stride + box.X * 4;
+                    Marshal.Copy(start, row, 0, row.Length);
+                    for (int x = 0; x < row.Length; x++)
+                    {
+                        // the weights of a, b and c at the pixel's centre
+                        PointF q = new PointF(box.X + x + 0.5f, y + 0.5f);
+                        float u = Edge(b, c, q) / area, v = Edge(c, a, q) / area, w = 1 - u - v;
+                        if (u >= 0 && v >= 0 && w >= 0)
+                            row[x] = Color.FromArgb((int)(u * ca.R + v * cb.R + w * cc.R),
+                                (int)(u * ca.G + v * cb.G + w * cc.G), (int)(u * ca.B + v * cb.B + w * cc.B)).ToArgb();
+                    }
+                    Marshal.Copy(row, 0, start, row.Length);
+                }
+                buffer.UnlockBits(data);
+            }
+        }
+
+        /// <summary>
+        /// Twice the signed area of the triangle a, b, q.
+        /// </summary>
+        static float Edge(PointF a, PointF b, PointF q)
+        {
+            return (b.X - a.X) * (q.Y - a.Y) - (b.Y - a.Y) * (q.X - a.X);
+        }
+
+        /// <summary>
+        /// Maps points through World x View x Projection onto the back buffer.
+        /// </summary>
+        internal PointF[] Project(Vector3[] points)
+        {
+            Matrix all = Matrix.Multiply(Matrix.Multiply(Transform.World, Transform.View), Transform.Projection);
+            return Array.ConvertAll(points, v =>
+            {
+                Vector3 p = all.TransformCoordinate(v);
+                return new PointF((p.X + 1) * buffer.Width / 2, (1 - p.Y) * buffer.Height / 2);
+            });
         }
 
         public void Present()

@@ -97,6 +97,17 @@ namespace Microsoft.WindowsMobile.DirectX
             float h = 1 / (float)Math.Tan(fieldOfViewY / 2), q = zfarPlane / (zfarPlane - znearPlane);
             return new Matrix(h / aspectRatio, 0, 0, 0, 0, h, 0, 0, 0, 0, q, 1, 0, 0, -q * znearPlane, 0);
         }
+
+        /// <summary>
+        /// Transforms the point (x, y, z, 1) and divides by w.
+        /// </summary>
+        internal Vector3 TransformCoordinate(Vector3 v)
+        {
+            float[] r = new float[4];
+            for (int c = 0; c < 4; c++)
+                r[c] = v.X * m[c] + v.Y * m[4 + c] + v.Z * m[8 + c] + m[12 + c];
+            return new Vector3(r[0] / r[3], r[1] / r[3], r[2] / r[3]);
+        }
     }
 
     /// <summary>

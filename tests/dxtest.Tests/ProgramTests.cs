@@ -74,7 +74,9 @@ namespace dxtest.Tests
                 typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { EventArgs.Empty });
             });
             Assert.Matches("^D3dm, 100 triangles\\s+FPS: [1-9][0-9]*$", message);
+            // the white text, and the triangles' colours beside it
             Assert.InRange(Count(shot, c => c.R > 128 && c.R == c.G && c.G == c.B), 100, 2000);
+            Assert.InRange(Count(shot, c => c.R != c.G || c.G != c.B), 1000, shot.Width * shot.Height / 2);
             Assert.True(form.IsDisposed);
         }
     }
