@@ -21,11 +21,11 @@ namespace dxtest
 
         [MTAThread]
 
-        static void Main()
+        static void Main(string[] args)
 
         {               
 
-            Form1 form = new Form1();
+            Form form = args.Length > 0 && args[0] == "fonts" ? (Form)new form2() : new Form1();
 
             if (!form.IsDisposed)
 

@@ -47,6 +47,10 @@ PresentParameters pres = new PresentParameters();
 
 public form2()
 {
+    InitializeComponent();
+
+
+
     this.Text = "Fonts";
 
 
@@ -324,6 +328,28 @@ protected void CreateObjects(Device device)
 
 
     string msg = "Rotating Text";
+
+
+
+    // Create the text mesh and measure it
+
+    GlyphMetricsFloat[] glyphMetrics;
+
+    fontMesh = Mesh.TextFromFont(device, meshWinFont, msg, 0.001f, 0.25f, out glyphMetrics);
+
+
+
+    meshBounds = new SizeF();
+
+    foreach (GlyphMetricsFloat metrics in glyphMetrics)
+
+    {
+
+        meshBounds.Width += metrics.CellIncX;
+
+        meshBounds.Height = Math.Max(meshBounds.Height, metrics.BlackBoxY);
+
+    }
 }
 
 
@@ -457,6 +483,7 @@ protected void RenderFrameRate()
 protected void Render3DFont()
 
 {
+    fontMesh.DrawSubset(0);
 }
 
 

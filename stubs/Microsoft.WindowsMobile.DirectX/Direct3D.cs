@@ -2,6 +2,7 @@
 // a device that draws with System.Drawing into the window it is given
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -298,8 +299,69 @@ namespace Microsoft.WindowsMobile.DirectX.Direct3D
     {
     }
 
+    /// <summary>
+    /// The measures of one character of a text mesh, in units of the font's em height.
+    /// </summary>
+    public struct GlyphMetricsFloat
+    {
+        public float BlackBoxX, BlackBoxY, CellIncX;
+    }
+
+    /// <summary>
+    /// A flat mesh: the outline of a text, filled with the device's material colour.
+    /// </summary>
     public class Mesh
     {
+        // the em height, in pixels, at which the outline is built before it is scaled to one unit
+        const float Em = 100;
+        readonly Device device;
+        readonly GraphicsPath outline = new GraphicsPath();
+
+        Mesh(Device device)
+        {
+            this.device = device;
+        }
+
+        /// <summary>
+        /// Builds the outline of the text in the font's family and style, one unit per em, y up and
+        /// the baseline at 0; no extrusion.
+        /// </summary>
+        public static Mesh TextFromFont(Device device, System.Drawing.Font font, string text, float deviation, float extrusion, out GlyphMetricsFloat[] glyphMetrics)
+        {
+            Mesh mesh = new Mesh(device);
+            glyphMetrics = new GlyphMetricsFloat[text.Length];
+            float x = 0;
+            using (System.Drawing.Font em = new System.Drawing.Font(font.FontFamily, Em, font.Style, GraphicsUnit.Pixel))
+            using (StringFormat format = new StringFormat(StringFormat.GenericTypographic))
+            {
+                format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+                for (int i = 0; i < text.Length; i++)
+                    using (GraphicsPath glyph = new GraphicsPath())
+                    {
+                        glyph.AddString(text[i].ToString(), font.FontFamily, (int)font.Style, Em, new PointF(x, 0), format);
+                        RectangleF box = glyph.GetBounds();
+                        glyphMetrics[i].BlackBoxX = box.Width / Em;
+                        glyphMetrics[i].BlackBoxY = box.Height / Em;
+                        glyphMetrics[i].CellIncX = device.Graphics.MeasureString(text[i].ToString(), em, PointF.Empty, format).Width / Em;
+                        x += glyphMetrics[i].CellIncX * Em;
+                        mesh.outline.AddPath(glyph, false);
+                    }
+            }
+            float ascent = font.FontFamily.GetCellAscent(font.Style) / (float)font.FontFamily.GetEmHeight(font.Style);
+            mesh.outline.Transform(new System.Drawing.Drawing2D.Matrix(1 / Em, 0, 0, -1 / Em, 0, ascent));
+            return mesh;
+        }
+
+        /// <summary>
+        /// Fills the outline, its points mapped through World x View x Projection, with the material's diffuse colour.
+        /// </summary>
+        public void DrawSubset(int attributeID)
+        {
+            PointF[] points = device.Project(Array.ConvertAll(outline.PathPoints, p => new Vector3(p.X, p.Y, 0)));
+            using (GraphicsPath path = new GraphicsPath(points, outline.PathTypes))
+            using (Brush brush = new SolidBrush(device.Material.Diffuse))
+                device.Graphics.FillPath(brush, path);
+        }
     }
 
     public static class CustomVertex
