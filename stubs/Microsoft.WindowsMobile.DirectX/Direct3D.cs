@@ -182,16 +182,16 @@ namespace Microsoft.WindowsMobile.DirectX.Direct3D
         {
             CustomVertex.PositionColored[] vertices = (CustomVertex.PositionColored[])stream.Data;
             PointF[] points = Project(Array.ConvertAll(vertices, v => v.Position));
+            Rectangle all = new Rectangle(Point.Empty, buffer.Size);
+            BitmapData data = buffer.LockBits(all, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
             for (int first = startVertex; first < startVertex + 3 * primitiveCount; first += 3)
             {
                 PointF a = points[first], b = points[first + 1], c = points[first + 2];
                 Color ca = Color.FromArgb(vertices[first].Color), cb = Color.FromArgb(vertices[first + 1].Color), cc = Color.FromArgb(vertices[first + 2].Color);
                 float[] xs = { a.X, b.X, c.X }, ys = { a.Y, b.Y, c.Y };
-                Rectangle all = new Rectangle(Point.Empty, buffer.Size);
                 Rectangle box = Rectangle.Intersect(all, Rectangle.FromLTRB((int)xs.Min(), (int)ys.Min(), (int)xs.Max() + 1, (int)ys.Max() + 1));
                 float area = Edge(a, b, c);
                 int[] row = new int[box.Width];
-                BitmapData data = buffer.LockBits(all, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
                 for (int y = box.Top; y < box.Bottom; y++)
                 {
                     IntPtr start = data.Scan0 + y * data.Stride + box.X * 4;
@@ -207,8 +207,8 @@ namespace Microsoft.WindowsMobile.DirectX.Direct3D
                     }
                     Marshal.Copy(row, 0, start, row.Length);
                 }
-                buffer.UnlockBits(data);
             }
+            buffer.UnlockBits(data);
         }
 
         /// <summary>
