@@ -53,6 +53,8 @@ public form2()
 
     this.Text = "Fonts";
 
+    this.SetStyle(ControlStyles.Opaque, true);
+
 
 
     InitializeGraphics();
@@ -70,6 +72,40 @@ public form2()
         Application.DoEvents();
 
     }
+
+}
+
+
+
+
+
+protected override void OnGotFocus(EventArgs e)
+
+{
+
+    base.OnGotFocus(e);
+
+    // render again once the window has the focus back
+
+    this.Invalidate();
+
+}
+
+
+
+
+
+protected override void OnPaint(PaintEventArgs e)
+
+{
+
+    // draw a frame, and keep rendering while the window has the focus
+
+    Render();
+
+    if (this.Focused)
+
+        this.Invalidate();
 
 }
 

@@ -97,6 +97,7 @@ namespace dxtest.Tests
             SizeF bounds = SizeF.Empty;
             Bitmap shot = null;
             int[] frames = new int[2];
+            int[] ticks = new int[2];
             using (Form other = new Form())
                 RunMain<form2>(new[] { "fonts" }, f =>
                 {
@@ -107,6 +108,11 @@ namespace dxtest.Tests
                 }, f => frames[0] = (int)Field(f, "frames"), f =>
                 {
                     frames[1] = (int)Field(f, "frames");
+                    ticks[0] = (int)Field(f, "lastTickCount");
+                    f.Focus();
+                }, f =>
+                {
+                    ticks[1] = (int)Field(f, "lastTickCount");
                     f.Close();
                 });
             Assert.Matches("^Frames per second: [1-9][0-9]*$", message);
@@ -116,6 +122,8 @@ namespace dxtest.Tests
             Assert.InRange(Count(shot, c => c.B > 200 && c.R < 40 && c.G < 40), 100, 10000);
             // the loop stopped once the other window took the focus
             Assert.Equal(frames[0], frames[1]);
+            // and started again once it had the focus back
+            Assert.NotEqual(ticks[0], ticks[1]);
         }
 
         [Fact]
