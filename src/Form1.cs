@@ -220,7 +220,7 @@ namespace dxtest
 
 
 
-            _fpsD3D.DrawText((Sprite)null,
+            _fpsD3D.DrawText(null,
 
                _frameratemsg,
 
